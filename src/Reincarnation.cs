@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using System.IO;
+using System.Globalization;
 
 namespace Reincarnation
 {
@@ -60,17 +61,19 @@ namespace Reincarnation
                 // ','.
                 string str = Settings.GetValue(INI_RESPAWN_AREAS_SECTION_STRING, INI_AREA_PREFIX_STRING + i.ToString(), "ERROR");
 
-                if (str == null || str == "ERROR" || !str.Contains(">") || !str.Contains(","))
+                if (str == null || str == "ERROR" || !str.Contains(">") || str.Split(',').Length < 3)
                     continue;
 
                 string[] splitStr = str.Split('>');
                 Area area = new Area();
 
                 string[] coordStr = splitStr[0].TrimEnd().Split(',');
-                area.Start = new Vector2(float.Parse(coordStr[0].TrimEnd()), float.Parse(coordStr[1].TrimStart()));
+                area.Start = new Vector2(float.Parse(coordStr[0].TrimEnd(), CultureInfo.InvariantCulture),
+                    float.Parse(coordStr[1].TrimStart(), CultureInfo.InvariantCulture));
 
                 coordStr = splitStr[1].TrimStart().Split(',');
-                area.End = new Vector2(float.Parse(coordStr[0].TrimEnd()), float.Parse(coordStr[1].TrimStart()));
+                area.End = new Vector2(float.Parse(coordStr[0].TrimEnd(), CultureInfo.InvariantCulture),
+                    float.Parse(coordStr[1].TrimStart(), CultureInfo.InvariantCulture));
 
                 areas.Add(area);
             }
@@ -184,8 +187,10 @@ namespace Reincarnation
                 playerPed.RandomizeOutfit();
 
             // A ground height of zero is treated as terrain not yet loaded, so the player keeps
-            // being re-placed until a real height comes back.
-            while (endPos.Z == 0)
+            // being re-placed until a real height comes back, or for 300 frames where none comes, as
+            // over water.
+            int frames = 0;
+            while (endPos.Z == 0 && frames++ < 300)
             {
                 rect.Draw();
                 endPos = new Vector3(xTarget, yTarget, World.GetGroundHeight(new Vector2(xTarget, yTarget)));

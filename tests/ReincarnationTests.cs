@@ -1,6 +1,7 @@
 using GTA;
 using GTA.Math;
 using System;
+using System.Globalization;
 using System.IO;
 using Xunit;
 
@@ -20,6 +21,8 @@ public class ReincarnationTests
             File.WriteAllText(path, ini);
 
         Game.Reset();
+        // The player's system writes decimals with a comma.
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         StringWriter screen = new StringWriter();
         Console.SetOut(screen);
         new Reincarnation.Reincarnation();
@@ -41,7 +44,7 @@ public class ReincarnationTests
     [Fact]
     public void StartReadsEveryUsableAreaPastGapsAndMalformedValues()
     {
-        Start("[RESPAWN_AREAS]\nAREA_1 = nowhere\nAREA_2 = 1000, 1000 > 1200, 1200\nAREA_4 = -1800, 700 > -2000, 500\n");
+        Start("[RESPAWN_AREAS]\nAREA_1 = nowhere\nAREA_2 = 1000.5, 1000 > 1200, 1200\nAREA_4 = -1800, 700 > -2000, 500\n");
 
         int first = 0, second = 0;
         for (int i = 0; i < 30; i++)
@@ -113,5 +116,14 @@ public class ReincarnationTests
 
         Assert.Empty(Game.Stats);
         Assert.True(IsInside(player.Position, 1000, 1000, 1200, 1200));
+    }
+
+    [Fact]
+    public void ReincarnationEndsOverWaterWithoutGround()
+    {
+        Start("[RESPAWN_AREAS]\nAREA_1 = 0, -3500 > 100, -3400\n");
+
+        Assert.Equal(0, Die().Position.Z);
+        Assert.Equal(2, UIRectangle.LastDrawn.A);
     }
 }

@@ -140,9 +140,10 @@ namespace GTA
 
         public static Camera RenderingCamera { get { return new Camera(); } }
 
+        // No ground is found while it loads, nor over the sea south of y -3000.
         public static float GetGroundHeight(Vector2 position)
         {
-            if (Game.Time < LoadedAt)
+            if (Game.Time < LoadedAt || position.Y < -3000)
                 return 0;
 
             return 40 + (position.X + position.Y) / 1000;

@@ -11,8 +11,7 @@ namespace GTA
     {
         internal int NextTick;
 
-        // The hook gives each script the path of its .dll and the settings in the .ini of the same
-        // name beside it.
+        // Each script gets its .dll's path and the settings in the .ini of that name beside it.
         protected Script()
         {
             Filename = GetType().Assembly.Location;
@@ -114,32 +113,21 @@ namespace GTA.Native
         STAT_SET_INT = 2,
     }
 
-    public class InputArgument
-    {
-        internal object Value;
-
-        public static implicit operator InputArgument(Ped value) { return new InputArgument { Value = value }; }
-        public static implicit operator InputArgument(int value) { return new InputArgument { Value = value }; }
-        public static implicit operator InputArgument(uint value) { return new InputArgument { Value = value }; }
-        public static implicit operator InputArgument(bool value) { return new InputArgument { Value = value }; }
-        public static implicit operator InputArgument(float value) { return new InputArgument { Value = value }; }
-    }
-
     // GET_ENTITY_MODEL gives the ped's model and STAT_SET_INT stores a stat; any other native
     // changes nothing.
     public static class Function
     {
-        public static void Call(Hash hash, params InputArgument[] arguments)
+        public static void Call(Hash hash, params object[] arguments)
         {
             Call<object>(hash, arguments);
         }
 
-        public static T Call<T>(Hash hash, params InputArgument[] arguments)
+        public static T Call<T>(Hash hash, params object[] arguments)
         {
             if (hash == Hash.GET_ENTITY_MODEL)
-                return (T)(object)((Ped)arguments[0].Value).Model;
+                return (T)(object)((Ped)arguments[0]).Model;
             if (hash == Hash.STAT_SET_INT)
-                Game.Stats[(uint)arguments[0].Value] = (int)arguments[1].Value;
+                Game.Stats[(uint)arguments[0]] = (int)arguments[1];
 
             return default(T);
         }
